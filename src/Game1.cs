@@ -191,35 +191,35 @@ namespace WindowsGame1
 
             r = new Rectangle((c1 % 4) * 200, (c1 / 4) * 200, 200, 200);
 
-            int k = 100;
+            int frameTime = 100;
 
             if (turn1 == true)
             {
-                if (tT < t1T + k)
+                if (tT < t1T + frameTime)
                 {
                     spriteBatch.Draw(back1, r, Color.White);
                 }
                 else
-                    if (tT < t1T + 2 * k)
+                    if (tT < t1T + 2 * frameTime)
                     {
                         spriteBatch.Draw(back2, r, Color.White);
                     }
                     else
-                        if (tT < t1T + 3 * k)
+                        if (tT < t1T + 3 * frameTime)
                         {
                             spriteBatch.Draw(back3, r, Color.White);
                         }
                         else
-                            if (tT < t1T + 4 * k)
+                            if (tT < t1T + 4 * frameTime)
                             {
                                 spriteBatch.Draw(back4, r, Color.White);
                             }
                             else
-                                if (tT < t1T + 5 * k)
+                                if (tT < t1T + 5 * frameTime)
                                 {
                                     spriteBatch.Draw(back5, r, Color.White);
                                 }
-                if (tT >= t1T + 5 * k)
+                if (tT >= t1T + 5 * frameTime)
                 {
                     turn1 = false;
                 }
@@ -231,31 +231,31 @@ namespace WindowsGame1
 
             if (turn2 == true)
             {
-                if (tT < t2T + k)
+                if (tT < t2T + frameTime)
                 {
                     spriteBatch.Draw(back1, r, Color.White);
                 }
                 else
-                    if (tT < t2T + 2 * k)
+                    if (tT < t2T + 2 * frameTime)
                     {
                         spriteBatch.Draw(back2, r, Color.White);
                     }
                     else
-                        if (tT < t2T + 3 * k)
+                        if (tT < t2T + 3 * frameTime)
                         {
                             spriteBatch.Draw(back3, r, Color.White);
                         }
                         else
-                            if (tT < t2T + 4 * k)
+                            if (tT < t2T + 4 * frameTime)
                             {
                                 spriteBatch.Draw(back4, r, Color.White);
                             }
                             else
-                                if (tT < t2T + 5 * k)
+                                if (tT < t2T + 5 * frameTime)
                                 {
                                     spriteBatch.Draw(back5, r, Color.White);
                                 }
-                if (tT >= t2T + 5 * k)
+                if (tT >= t2T + 5 * frameTime)
                 {
                     turn2 = false;
                 }
