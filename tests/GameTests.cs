@@ -94,13 +94,20 @@ namespace WindowsGame1.Tests
             {
                 Turn(card, card + 1, faces);
             }
-            for (int face = 0; face < 8; face++)
+            int[][] pairs = Enumerable.Range(0, 8).Select(face => Enumerable.Range(0, 16).Where(card => faces[card] == face).ToArray()).ToArray();
+            Assert.All(pairs, cards => Assert.Equal(2, cards.Length));
+            int[][] left = pairs.Where(cards => cards[0] % 2 != 0 || cards[1] != cards[0] + 1).ToArray();
+            for (int i = 0; i < left.Length; i++)
             {
-                int[] cards = Enumerable.Range(0, 16).Where(card => faces[card] == face).ToArray();
-                Assert.Equal(2, cards.Length);
-                if (cards[0] % 2 != 0 || cards[1] != cards[0] + 1)
+                // The victory picture covers the middle cards, so the last pair is only clicked.
+                if (i < left.Length - 1)
                 {
-                    Turn(cards[0], cards[1], faces);
+                    Turn(left[i][0], left[i][1], faces);
+                }
+                else
+                {
+                    Click(left[i][0]);
+                    Click(left[i][1]);
                 }
             }
             Assert.True(WaitFor(() => ColourAt(400, 400) == Victory, 10), "no victory picture");
